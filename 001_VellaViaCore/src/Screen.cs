@@ -127,7 +127,7 @@ namespace VellaVia.Core
                 // Drawn without the camera transform so the black rectangle covers the viewport
                 // regardless of camera position.
                 spriteBatch.Begin(SpriteSortMode.Deferred);
-                spriteBatch.Draw(m_blackoutTexture, destinationRectangle: m_blackoutDestinationRectangle, sourceRectangle: m_blackoutSourceRectangle, origin: Vector2.Zero, scale: Vector2.One, color: Color.Black * FadeOutLevel);
+                spriteBatch.Draw(m_blackoutTexture, m_blackoutDestinationRectangle, m_blackoutSourceRectangle, Color.Black * FadeOutLevel);
                 spriteBatch.End();
             }
         }
