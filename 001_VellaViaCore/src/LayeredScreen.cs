@@ -60,9 +60,12 @@ namespace VellaVia.Core
         {
             base.Update();
 
+            // The camera has updated in base.Update, so the touches map into this frame's world.
+            var touches = VellaViaBase.Input.GetInputStateWorld(Camera.ViewPortToWorld);
             foreach (var layer in m_layers)
             {
                 layer.Update();
+                layer.HandleInput(touches);
             }
         }
 

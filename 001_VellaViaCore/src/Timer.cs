@@ -3,7 +3,8 @@ using System;
 namespace VellaVia.Core
 {
     /// <summary>
-    /// Keeps an interval and mode but never counts down or invokes the callback in Update.
+    /// Counts the interval down by the frame time in Update and calls back when it has passed;
+    /// Repeat then starts the next interval, Once stops.
     /// </summary>
     public class Timer
     {
@@ -13,12 +14,12 @@ namespace VellaVia.Core
         }
         
         private readonly float m_intervalSeconds;
-        private readonly Action m_callback;
+        private readonly System.Action m_callback;
         private readonly Mode m_mode;
         private float m_timeLeft;
         private bool m_isStarted;
 
-        public Timer(Action callback, Mode mode, float intervalSeconds)
+        public Timer(System.Action callback, Mode mode, float intervalSeconds)
         {
             m_callback = callback;
             m_mode = mode;
@@ -39,6 +40,22 @@ namespace VellaVia.Core
 
         public void Update()
         {
+            if (m_isStarted)
+            {
+                m_timeLeft -= VellaViaBase.ElapsedGameTimeSeconds;
+                if (m_timeLeft <= 0)
+                {
+                    m_callback();
+                    if (m_mode == Mode.Repeat)
+                    {
+                        m_timeLeft = m_intervalSeconds;
+                    }
+                    else
+                    {
+                        Stop();
+                    }
+                }
+            }
         }
     }
 }

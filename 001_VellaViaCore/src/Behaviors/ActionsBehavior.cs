@@ -23,9 +23,22 @@ namespace VellaVia.Core.Behaviors
             Type = BehaviorType.Updateable;
         }
 
+        public void AddAction(Action action)
+        {
+            m_pendingActions.Enqueue(action);
+        }
+
         public override void Update()
         {
             base.Update();
+
+            // Pending actions start in order: a concurrent one at once, one that waits for the
+            // previous only when no action is current.
+            while (m_pendingActions.Count > 0 &&
+                   (m_pendingActions.Peek().Concurrence == Action.ActionConcurrence.Concurrent || m_currentActions.Count == 0))
+            {
+                m_currentActions.Add(m_pendingActions.Dequeue());
+            }
 
             foreach (Action a in m_currentActions)
             {

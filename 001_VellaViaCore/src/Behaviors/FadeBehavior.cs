@@ -50,6 +50,18 @@ namespace VellaVia.Core.Behaviors
         public override void Update()
         {
             base.Update();
+
+            if (m_isFading)
+            {
+                m_fadeProgress += VellaViaBase.ElapsedGameTimeSeconds / m_fadeTimeSeconds;
+                if (m_fadeProgress >= 1.0f)
+                {
+                    m_fadeProgress = 1.0f;
+                    m_isFading = false;
+                }
+
+                ElmeroMathHelper.Lerp(m_starting, m_target, ref Sprite.Color, m_fadeProgress);
+            }
         }
     }
 }
