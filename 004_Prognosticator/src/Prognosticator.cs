@@ -62,9 +62,9 @@ namespace Prognosticator
                 foreach (int variantIndex in word.VariantIndexes)
                     bag.Add(m_singleInstanceStrings[variantIndex]);
             });
-            // The bag order is arbitrary, so the list is sorted afterwards; a variant produced by
-            // several base words appears once per producer.
-            var list = bag.ToList();
+            // The bag order is arbitrary, so the list is sorted afterwards; a word produced more
+            // than once is listed once.
+            var list = bag.Distinct().ToList();
             list.Sort();
             return list;
         }
@@ -358,6 +358,7 @@ namespace Prognosticator
             {
                 // Previous doesn't exist so either a dictionary error or the test data just isn't trained yet.
                 // Find the top most weighted matching strings.
+                previousIndex = -1;
                 StartsWith(startsWith, wordCount, 0, results);
             }
             else
