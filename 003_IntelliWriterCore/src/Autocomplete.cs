@@ -81,13 +81,15 @@ namespace IntelliWriter.Core
         }
 
         /// <summary>
-        /// Restores the typed word even when no cycle was active; a null word leaves the document
-        /// unchanged.
+        /// Restores the typed word while a cycle is active; otherwise the document is left as it is.
         /// </summary>
         public void CancelComplete()
         {
-            m_suggestionIndex = -1;
-            Replace(m_originalWord);
+            if (IsActive)
+            {
+                m_suggestionIndex = -1;
+                Replace(m_originalWord);
+            }
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace IntelliWriter.Core
         /// <summary>
         /// Moves to the same column on the previous line, clamped to its length; skips counts
         /// characters between the two positions, e.g. column 5 with a 3 character line above gives
-        /// 5 + 0 = 5 steps, plus one more if a newline lies in that span.
+        /// 5 + 0 = 5 steps, plus one more when a newline ends the line above.
         /// </summary>
         public void Up()
         {
@@ -62,22 +62,12 @@ namespace IntelliWriter.Core
                 var cursorOffset = CursorColumn;
                 var clampedCursorOffset = lineAbove.Length < cursorOffset ? lineAbove.Length : cursorOffset;
                 var skips = cursorOffset + (lineAbove.Length - clampedCursorOffset);
-                if (Characters.IndexOf('\n', CursorPosition - skips, skips) != -1)
+                if (Characters[CursorPosition - cursorOffset - 1] == '\n')
                 {
                     CursorPosition--;
                 }
 
                 CursorPosition -= skips;
-                
-                if (CursorPosition > 0)
-                {
-                    // A column of 0 or an empty line above needs one extra step back over the line
-                    // break.
-                    if (skips == 0 || string.IsNullOrEmpty(lineAbove))
-                    {
-                        CursorPosition--;
-                    }
-                }
 
             }
         }
@@ -95,20 +85,12 @@ namespace IntelliWriter.Core
                 var clampedCursorOffset = lineBelow.Length < cursorOffset ? lineBelow.Length : cursorOffset;
                 var skips = Lines[CursorLine].Length - cursorOffset + clampedCursorOffset;
 
-                if (Characters.IndexOf('\n', CursorPosition, skips) != -1)
+                if (Characters[CursorPosition - cursorOffset + Lines[CursorLine].Length] == '\n')
                 {
                     CursorPosition++;
                 }
 
                 CursorPosition += skips;
-
-                if (CursorPosition < Characters.Count)
-                {
-                    if (skips == 0 || String.IsNullOrEmpty(lineBelow))
-                    {
-                        CursorPosition++;
-                    }
-                }
             }
         }
 
@@ -123,7 +105,7 @@ namespace IntelliWriter.Core
 
         public void End()
         {
-            if (Lines.Count > 0)
+            if (CursorLine < Lines.Count)
             {
                 CursorPosition += Lines[CursorLine].Length - CursorColumn;
             }
@@ -155,6 +137,9 @@ namespace IntelliWriter.Core
             var index = 0;
             while (index < Characters.Count)
             {
+                // A position at a soft wrap belongs to the end of the line above, so a line claims
+                // its first position only at the start of the text or after a newline.
+                var firstCursorPosition = index == 0 || Characters[index - 1] == '\n' ? index : index + 1;
                 var range = -1;
                 if (Characters.Count - index > maxCharsPerLine)
                 {
@@ -187,7 +172,7 @@ namespace IntelliWriter.Core
 
                     // Uses <= so a cursor at the end of a line stays on that line rather than the
                     // start of the next.
-                    if (CursorPosition >= index && CursorPosition <= index + range)
+                    if (CursorPosition >= firstCursorPosition && CursorPosition <= index + range)
                     {
                         CursorLine = Lines.Count - 1;
                         CursorColumn = CursorPosition - index;
@@ -205,7 +190,7 @@ namespace IntelliWriter.Core
                         Lines.Add(string.Empty);
                     }
 
-                    if (CursorPosition >= index && CursorPosition <= index + range)
+                    if (CursorPosition >= firstCursorPosition && CursorPosition <= index + range)
                     {
                         CursorLine = Lines.Count - 1;
                         CursorColumn = CursorPosition - index;
@@ -214,9 +199,9 @@ namespace IntelliWriter.Core
                     // remove the newline
                     index = index + range + 1;
 
-                    // Text ending in a newline has no following line in the list, so the cursor is
-                    // put on the line after the last one at column 0.
-                    if (index == Characters.Count)
+                    // Text ending in a newline has no following line in the list, so a cursor at the
+                    // very end is put on the line after the last one at column 0.
+                    if (index == Characters.Count && CursorPosition == index)
                     {
                         var lastCharIsReturn = Characters.Last() == '\n';
                         if (lastCharIsReturn)

@@ -34,7 +34,6 @@ namespace IntelliWriter.Core
                           VellaViaBase.Input.CurrentKeyboardState.IsKeyDown(Keys.RightShift);
             IsControlDown = VellaViaBase.Input.CurrentKeyboardState.IsKeyDown(Keys.LeftControl) ||
                             VellaViaBase.Input.CurrentKeyboardState.IsKeyDown(Keys.RightControl);
-            bool capitalize = IsShiftDown;
 
             foreach (var key in VellaViaBase.Input.CurrentKeyboardState.GetPressedKeys())
             {
@@ -51,18 +50,11 @@ namespace IntelliWriter.Core
                         IsCapsLockOn = !IsCapsLockOn;
                     }
 
-                    // This flip runs once per pressed key, so with Caps Lock on and two keys down
-                    // at once the capitalisation alternates.
-                    if (IsCapsLockOn)
-                    {
-                        capitalize = !capitalize;
-                    }
-
                     if (VellaViaBase.Input.PreviousKeyboardState.IsKeyUp(key))
                     {
                         if (key >= Keys.A && key <= Keys.Z)
                         {
-                            HandleAlphaKey(key, capitalize);
+                            HandleAlphaKey(key, IsShiftDown != IsCapsLockOn);
                         }
                         else if (key >= Keys.D0 && key <= Keys.D9)
                         {
@@ -156,12 +148,12 @@ namespace IntelliWriter.Core
 
                         break;
                     }
-                // Break must come first so the suggestions stay hidden while the typed word is
-                // restored.
+                // The typed word is restored first, so the break starts where the cursor then is
+                // and the suggestions stay hidden until it moves.
                 case Keys.Escape:
                     {
-                        m_suggestions.Break();
                         m_suggestions.CancelComplete();
+                        m_suggestions.Break();
                         break;
                     }
                 case Keys.OemComma:
