@@ -9,7 +9,6 @@ namespace System.Windows.Forms
 {
     public enum DialogResult
     {
-        None,
         OK,
         Cancel
     }
@@ -35,7 +34,7 @@ namespace System.Windows.Forms
                 start.ArgumentList.Add(argument);
             }
 
-            var initial = Path.Combine(InitialDirectory ?? string.Empty, FileName ?? string.Empty);
+            var initial = Path.Combine(InitialDirectory, FileName ?? string.Empty);
             if (initial.Length > 0)
             {
                 // A trailing separator makes zenity open the folder rather than preselect a file.
@@ -43,7 +42,7 @@ namespace System.Windows.Forms
             }
 
             // The filter is pairs of description and pattern: "txt files (*.txt)|*.txt|All files (*.*)|*.*".
-            var filters = (Filter ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries);
+            var filters = Filter.Split('|', StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i + 1 < filters.Length; i += 2)
             {
                 start.ArgumentList.Add("--file-filter=" + filters[i] + " | " + filters[i + 1]);
@@ -58,7 +57,7 @@ namespace System.Windows.Forms
                     return DialogResult.Cancel;
                 }
 
-                if (AddExtension && filters.Length > 1 && !Path.HasExtension(chosen) && !File.Exists(chosen))
+                if (AddExtension && !Path.HasExtension(chosen) && !File.Exists(chosen))
                 {
                     chosen += Path.GetExtension(filters[1]);
                 }
