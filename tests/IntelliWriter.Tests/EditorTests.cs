@@ -64,12 +64,6 @@ namespace IntelliWriter.Tests
             }
         }
 
-        private void Wrap(string text, int width)
-        {
-            m_document.MaxCharactersPerLine = width;
-            Type(text);
-        }
-
         private void AssertCursor(int position, int line, int column)
         {
             Assert.Equal(new[] { position, line, column }, new[] { m_document.CursorPosition, m_document.CursorLine, m_document.CursorColumn });
@@ -110,7 +104,8 @@ namespace IntelliWriter.Tests
         [Fact]
         public void CursorMovesOverWrappedLines()
         {
-            Wrap("hello world this is a test", 10);
+            m_document.MaxCharactersPerLine = 10;
+            Type("hello world this is a test");
             Assert.Equal(new[] { "hello ", "world this", " is a test" }, m_document.Lines);
             AssertCursor(26, 2, 10);
 
