@@ -18,7 +18,7 @@ namespace VellaVia.Core
             // Create a 16 x 16 texture with a crosshair in it.
 
             Texture = new Texture2D(VellaViaBase.Graphics.GraphicsDevice, 16, 16);
-            // Row-major pixels: columns 7-8 and rows 6-7 use the second colour, forming a
+            // Row-major pixels: columns 7-8 and rows 7-8 use the second colour, forming a
             // two-pixel cross.
             Texture.SetData(new[]
             {   // Row 0
@@ -34,11 +34,11 @@ namespace VellaVia.Core
                     // Row 5
                     m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c2, m_c2, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1,
                     // Row 6
-                    m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2,
+                    m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c2, m_c2, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1,
                     // Row 7
                     m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2,
                     // Row 8
-                    m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c2, m_c2, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1,
+                    m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2, m_c2,
                     // Row 9
                     m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c2, m_c2, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1, m_c1,
                     // Row 10

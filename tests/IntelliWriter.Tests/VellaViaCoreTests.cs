@@ -405,8 +405,9 @@ namespace IntelliWriter.Tests
 
             Assert.Equal(new Vector2(8, 8), indicator.Origin);
             Assert.Equal(Color.White, pixels[0]);
-            Assert.Equal(Color.Black, pixels[7]);
-            Assert.Equal(Color.Black, pixels[6 * 16]);
+            // Both bars are two texels wide and straddle the origin: columns 7-8 and rows 7-8.
+            Assert.Equal(new[] { Color.White, Color.Black, Color.Black, Color.White }, new[] { pixels[6], pixels[7], pixels[8], pixels[9] });
+            Assert.Equal(new[] { Color.White, Color.Black, Color.Black, Color.White }, new[] { pixels[6 * 16], pixels[7 * 16], pixels[8 * 16], pixels[9 * 16] });
             Assert.Equal(Color.White, pixels[15 * 16 + 15]);
         }
 
