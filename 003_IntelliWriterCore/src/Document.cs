@@ -135,6 +135,9 @@ namespace IntelliWriter.Core
         {
             Lines = new List<string>((int)(Characters.Count / maxCharsPerLine * 1.1f));
             var index = 0;
+            // An empty text never enters the loop, and its cursor stands at line 0, column 0.
+            CursorLine = 0;
+            CursorColumn = 0;
             while (index < Characters.Count)
             {
                 // A position at a soft wrap belongs to the end of the line above, so a line claims

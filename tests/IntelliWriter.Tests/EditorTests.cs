@@ -151,6 +151,11 @@ namespace IntelliWriter.Tests
         [Fact]
         public void CursorInTextEndingInANewline()
         {
+            // A text deleted to nothing has its cursor at line 0, column 0, where Home leaves it.
+            Type("x");
+            Press(Keys.Back);
+            AssertCursor(0, 0, 0);
+            Press(Keys.Home);
             Type("abc\n");
             AssertCursor(4, 1, 0);
             Press(Keys.End);
