@@ -278,7 +278,8 @@ namespace IntelliWriter.Tests
         [Fact]
         public void BothShiftsShowTheWholeBlockWithoutCaretOrSuggestions()
         {
-            Type("we walk");
+            // After a space only the caret is drawn at the sprite position.
+            Type("we walk ");
             var caret = new Rectangle(600, 337, 8, 20);
             var normal = Draw();
             Assert.True(Any(normal, caret, c => c.R > 200));

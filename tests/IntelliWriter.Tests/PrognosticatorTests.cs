@@ -42,7 +42,7 @@ namespace IntelliWriter.Tests
             Assert.Equal(new[] { "park", "paper", "path" }, s_engine.GetNextWords("xyzzy", "pa", 3));
 
             // "lunch" only ever ends a sentence.
-            Assert.All(s_engine.GetNextWords("lunch", 3), Assert.Null);
+            Assert.Equal(new string[] { null, null, null }, s_engine.GetNextWords("lunch", 3));
             Assert.Equal(new[] { "park", "paper", "path" }, s_engine.GetNextWords("lunch", "pa", 3));
             Assert.Equal(new string[] { "train", null }, s_engine.GetNextWords("the", "trai", 2));
         }
