@@ -53,11 +53,12 @@ namespace VellaVia.Core
             m_pending.Clear();
             m_sprites.Clear();
             m_expired.Clear();
+            m_inputBehaviors.Clear();
         }
 
         public void LoadContent()
         {
-            foreach (var sprite in m_sprites)
+            foreach (var sprite in m_sprites.Concat(m_pending))
             {
                 sprite.LoadContent();
             }
@@ -65,7 +66,7 @@ namespace VellaVia.Core
 
         public void UnloadContent()
         {
-            foreach (var sprite in m_sprites)
+            foreach (var sprite in m_sprites.Concat(m_pending))
             {
                 sprite.UnloadContent();
             }

@@ -399,7 +399,10 @@ namespace IntelliWriter.Tests
         public void IndicatorSpriteMakesACentredCrosshair()
         {
             var indicator = new IndicatorSprite();
-            indicator.LoadContent();
+            // A sprite still waiting for its layer's first Update gets its content too.
+            var layer = new Layer("Indicators");
+            layer.AddSprite(indicator);
+            layer.LoadContent();
             var pixels = new Color[16 * 16];
             indicator.Texture.GetData(pixels);
 
