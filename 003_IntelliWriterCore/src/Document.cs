@@ -237,10 +237,10 @@ namespace IntelliWriter.Core
             }
 
             int wordRangeMin = cursorPos - 1;
-            // Reaching index 0 means the word starts at the very first character; the decrement
-            // lets the +1 below include it.
+            // Reaching index 0 on a letter means the word starts at the very first character; the
+            // decrement lets the +1 below include it.
             for (; Characters[wordRangeMin] != ' ' && Characters[wordRangeMin] != '\n' && wordRangeMin > 0; wordRangeMin--);
-            if (wordRangeMin == 0)
+            if (wordRangeMin == 0 && Characters[0] != ' ' && Characters[0] != '\n')
             {
                 wordRangeMin--;
             }

@@ -37,11 +37,14 @@ namespace IntelliWriter.Core
 
             foreach (var key in VellaViaBase.Input.CurrentKeyboardState.GetPressedKeys())
             {
-                // While Ctrl is held every pressed key goes to the control handler on every frame
-                // it is down, not just the first.
+                // While Ctrl is held a pressed key goes to the control handler on the frame it goes
+                // down, and holding it does not repeat.
                 if (IsControlDown)
                 {
-                    HandleControlKey(key);
+                    if (VellaViaBase.Input.PreviousKeyboardState.IsKeyUp(key))
+                    {
+                        HandleControlKey(key);
+                    }
                 }
                 else
                 {

@@ -243,8 +243,12 @@ namespace IntelliWriter.Tests
         public void CtrlSSavesAndCtrlOOpens()
         {
             Type("Saved text\nhere");
-            Press(Keys.LeftControl, Keys.S);
+            Frame(Keys.LeftControl, Keys.S);
             Assert.Equal("Saved text\nhere", m_fixture.Handler.Saved);
+            // Holding the keys for another frame saves no second time.
+            m_fixture.Handler.Saved = null;
+            Press(Keys.LeftControl, Keys.S);
+            Assert.Null(m_fixture.Handler.Saved);
 
             m_fixture.Handler.ToOpen = "opened\ntext";
             Press(Keys.RightControl, Keys.O);
