@@ -278,7 +278,7 @@ namespace Prognosticator
                     m_startWordIndex = i;
                 }
             }
-            if (m_startWordIndex == m_indicators.SingleInstanceStrings.Count)
+            if (m_startWordIndex < 0)
             {
                 throw new Exception("Start word index not found.");
             }
@@ -354,9 +354,9 @@ namespace Prognosticator
             var results = new string[wordCount];
 
             int previousIndex;
-            if (!m_wordLookup.TryGetValue(previous, out previousIndex))
+            if (!m_wordLookup.TryGetValue(previous, out previousIndex) || !m_indicatorLookup.ContainsKey(previousIndex))
             {
-                // Previous doesn't exist so either a dictionary error or the test data just isn't trained yet.
+                // Previous doesn't exist or has no next words, so either a dictionary error or the test data just isn't trained yet.
                 // Find the top most weighted matching strings.
                 previousIndex = -1;
                 StartsWith(startsWith, wordCount, 0, results);
