@@ -1,4 +1,4 @@
-// Stand-in for the System.Windows.Forms file dialogs used by 002_IntelliWriterWindows/src/Program.cs.
+// Stand-in for the System.Windows.Forms file dialogs used by IntelliWriterWindows/src/Program.cs.
 // Windows Forms runs here only under Mono, where MonoGame does not load, so this small assembly of the
 // same name holds only the members Program.cs calls and hands each dialog on to Debian's zenity.
 using System.Collections.Generic;
