@@ -47,8 +47,8 @@ namespace Prognosticator
             Parallel.ForEach(m_words.Values, word =>
             {
                 bag.Add(word.WordIndex);
-                foreach (int forNow in word.VariantIndexes)
-                    bag.Add(forNow);
+                foreach (int variantIndex in word.VariantIndexes)
+                    bag.Add(variantIndex);
             });
             return new HashSet<int>(bag);
         }

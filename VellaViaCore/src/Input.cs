@@ -90,22 +90,22 @@ namespace VellaVia.Core
         /// </summary>
         public List<TouchLocation> GetInputStateWorld( Matrix deviceToWorld )
         {
-            var retrn = new List<TouchLocation>( TouchState.Count );
+            var worldTouches = new List<TouchLocation>( TouchState.Count );
             TouchLocation prev;
             foreach ( TouchLocation tl in TouchState )
             {
                 if ( tl.TryGetPreviousLocation( out prev ) )
                 {
-                    retrn.Add( new TouchLocation( tl.Id, tl.State, Vector2.Transform( tl.Position, deviceToWorld ),
+                    worldTouches.Add( new TouchLocation( tl.Id, tl.State, Vector2.Transform( tl.Position, deviceToWorld ),
                         prev.State, Vector2.Transform( prev.Position, deviceToWorld ) ) );
                 }
                 else
                 {
-                    retrn.Add( new TouchLocation( tl.Id, tl.State, Vector2.Transform( tl.Position, deviceToWorld ) ) );
+                    worldTouches.Add( new TouchLocation( tl.Id, tl.State, Vector2.Transform( tl.Position, deviceToWorld ) ) );
                 }
             }
 
-            return retrn;
+            return worldTouches;
         }
     }
 }

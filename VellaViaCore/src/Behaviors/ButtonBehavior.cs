@@ -10,7 +10,7 @@ namespace VellaVia.Core.Behaviors
     public class ButtonBehavior : Behavior
     {
         private readonly Action<TouchLocation> m_onClickCallback;
-        private int m_currentToucnId;
+        private int m_currentTouchId;
         public bool IsDown { get; private set; }
 
         public ButtonBehavior(Sprite sprite, Action<TouchLocation> onClickCallback)
@@ -40,13 +40,13 @@ namespace VellaVia.Core.Behaviors
                 if (Sprite.Collision.CollidingWith(touch.Position))
                 {
                     IsDown = true;
-                    m_currentToucnId = touch.Id;
+                    m_currentTouchId = touch.Id;
                     return true;
                 }
             }
 
             // Only the touch that armed the button can release it; others pass through.
-            if (IsDown && touch.Id == m_currentToucnId &&
+            if (IsDown && touch.Id == m_currentTouchId &&
                 touch.State == TouchLocationState.Released)
             {
                 // The button is disarmed even when released outside, so no click fires then.
