@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 
 using VellaVia.Core;
@@ -116,11 +115,8 @@ namespace IntelliWriter.Core
                     return;
                 }
 
-                string[] suggestions = new string[3];
-                Array.Copy(m_engine.Suggestions, suggestions, 3);
-
                 // The three suggestions joined with spaces, e.g. "a", "b", "c" gives "a b c".
-                var textToDraw = suggestions.Aggregate((a, b) => a + ' ' + b);
+                var textToDraw = m_engine.Suggestions.Aggregate((a, b) => a + ' ' + b);
 
                 // position the sprite according its contents
                 Position = m_charDimensions;

@@ -26,7 +26,6 @@ namespace VellaVia.Core.Behaviors
             base.Initialize();
 
             m_isFading = false;
-            m_isFading = false;
             m_fadeProgress = 0.0f;
 
             Type = BehaviorType.Updateable;
